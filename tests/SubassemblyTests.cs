@@ -50,8 +50,9 @@ namespace Tests
     [Fact]
     public void FirstUseBuildsTheLibraryAndForwardsEachMember()
     {
-      var output = Start(0, "Draw", "GetLogicalNames", "GetInputParameters", "GetOutputParameters");
-      foreach (var member in new[] { "Draw", "GetLogicalNames", "GetInputParameters", "GetOutputParameters" })
+      var members = new[] { "Draw", "GetLogicalNames", "GetInputParameters", "GetOutputParameters" };
+      var output = Start(0, members);
+      foreach (var member in members)
         Assert.Contains(member + " 9d554fe267c049e095222c796f640498 13.0.613.0", output);
       Assert.True(System.IO.File.Exists(Path(Library)));
     }
