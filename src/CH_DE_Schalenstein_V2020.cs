@@ -36,9 +36,7 @@ namespace Subassembly
         }
         else
         {
-          // With the library present but no template, the library is never rebuilt and never
-          // loaded, so every forwarding method finds its MethodInfo null.
-          return;
+          // With the library present but no template, the present library is loaded as it is.
         }
       }
       if (needRegenerate)
@@ -64,8 +62,7 @@ namespace Subassembly
 
     static void InitializeMethods(string dllFile)
     {
-      // Any load, lookup or construction failure is swallowed, leaving the remaining fields null
-      // for the forwarding methods.
+      // Any load, lookup or construction failure is thrown on, naming the library.
       try
       {
         var dll = System.Reflection.Assembly.LoadFrom(dllFile);
@@ -77,8 +74,9 @@ namespace Subassembly
         _GetOutputParametersMethod = type.GetMethod("GetOutputParameters");
         _subassemblyProxy = System.Activator.CreateInstance(type);
       }
-      catch (System.Exception)
+      catch (System.Exception e)
       {
+        throw new System.ApplicationException("Failed to load the proxy library " + dllFile, e);
       }
     }
 

@@ -68,17 +68,17 @@ namespace Tests
       System.IO.File.SetLastWriteTime(Path(Template), Old);
       System.IO.File.SetLastWriteTime(Path(Library), Old);
       Assert.Contains("Draw 9d554fe267c049e095222c796f640498 13.0.613.0", Start(0, "Draw"));
+
+      System.IO.File.Delete(Path(Template));
+      Assert.Contains("Draw 9d554fe267c049e095222c796f640498 13.0.613.0", Start(0, "Draw"));
     }
 
     [Fact]
-    public void LibraryWithoutTemplateOrFailedCompileFails()
+    public void FailedCompileFailsAndLeavesNoLibrary()
     {
-      Start(0);
-      System.IO.File.Delete(Path(Template));
-      Assert.Contains("NullReferenceException", Start(1, "Draw"));
-
-      System.IO.File.WriteAllText(Path(Template), "not C#");
+      System.IO.File.WriteAllText(Path(Library), "stale");
       System.IO.File.SetLastWriteTime(Path(Library), Old);
+      System.IO.File.WriteAllText(Path(Template), "not C#");
       Assert.Contains("Failed to compile assembly from source!", Start(1, "Draw"));
       Assert.False(System.IO.File.Exists(Path(Library)));
     }
