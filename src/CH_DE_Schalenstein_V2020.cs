@@ -47,10 +47,7 @@ namespace Subassembly
         var sourceCodes = sourceCodeTemplete.Replace("%SubassemblyClassName_Proxy%", "CH_DE_Schalenstein_V2020");
         sourceCodes = sourceCodes.Replace("%XamlFileName_Proxy%", "9d554fe267c049e095222c796f640498");
         sourceCodes = sourceCodes.Replace("%Version_Proxy%", "13.0.613.0");
-        string systemDllPath = @"System.Windows.Forms.dll";
-        string microsoftCSharp = @"Microsoft.CSharp.dll";
-        string systemDll = @"System.dll";
-        string[] assembliesReferenced = { systemDllPath, microsoftCSharp, systemDll };
+        string[] assembliesReferenced = { "System.Windows.Forms.dll", "Microsoft.CSharp.dll", "System.dll" };
         // The old library is deleted before compiling, so a failed compile leaves no library, and
         // the next run regenerates it.
         if (System.IO.File.Exists(subassemblyDllFile))
